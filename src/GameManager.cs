@@ -327,7 +327,7 @@ public class GameManager : MonoBehaviour
 		{
 			if( gameStatus == GAMESTATUS.MENU_MAIN )
 			{
-				if( MenuManager.instance && MenuManager.instance.currentScreen == (int)MenuActions.MENU.MENU_MAIN )
+				if( MenuManager.instance && MenuManager.instance.currentScreen == (int)MenuActions.MENUSCREEN.START )
 				{
 					Application.Quit();
 				}
@@ -429,7 +429,7 @@ public class GameManager : MonoBehaviour
 				aGameSlotUsed[i].info = "EMPTY";
 			}
 			
-			MenuManager.instance.SetButtonText( (int)MenuActions.MENU.MENU_INIT, i, aGameSlotUsed[i].info );
+			MenuManager.instance.SetButtonText( (int)MenuActions.MENUSCREEN.SLOTS, i, aGameSlotUsed[i].info );
 		}
 	}
 	
@@ -1196,17 +1196,17 @@ public class GameManager : MonoBehaviour
 		for( int i=0; i<numWorlds; i++ )
 		{
 			string title = "World " + (i+1) + " - " + GameManager.instance.GetWorldInformation(i).name;
-			MenuManager.instance.SetLabelText( (int)MenuActions.MENU.MENU_OVERVIEW, i, -1, "Text_Title", title );
+			MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, -1, "Text_Title", title );
 			
 			for( int j=0; j<aWorldInfo[i].numLevels; j++ )
 			{
 				if( aLevelInfo[i,j].finished )
 				{
-					MenuManager.instance.SetLabelText( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Text_Score",
+					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Score",
 						aLevelInfo[i,j].score.ToString().PadLeft(7) );
-					MenuManager.instance.SetLabelText( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Text_Coins",
+					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Coins",
 						aLevelInfo[i,j].coins.ToString().PadLeft(3) );
-					MenuManager.instance.SetLabelText( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Text_Time",
+					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Time",
 						aLevelInfo[i,j].time.ToString().PadLeft(3) );
 					
 					Color col;
@@ -1220,7 +1220,7 @@ public class GameManager : MonoBehaviour
 						col = new Vector4( 1.0f, 0.25f, 0.25f, 0.5f );
 					}
 					
-					MenuManager.instance.SetImageColor( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Image_CrystalA", col );
+					MenuManager.instance.SetImageColor( (int)MenuActions.MENUSCREEN.STATS, i, j, "Image_CrystalA", col );
 					
 					if( aLevelInfo[i,j].aCrystals[1] )
 					{
@@ -1231,7 +1231,7 @@ public class GameManager : MonoBehaviour
 						col = new Vector4( 0.25f, 1.0f, 0.25f, 0.5f );
 					}
 					
-					MenuManager.instance.SetImageColor( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Image_CrystalB", col );
+					MenuManager.instance.SetImageColor( (int)MenuActions.MENUSCREEN.STATS, i, j, "Image_CrystalB", col );
 					
 					if( aLevelInfo[i,j].aCrystals[2] )
 					{
@@ -1242,29 +1242,29 @@ public class GameManager : MonoBehaviour
 						col = new Vector4( 0.25f, 0.25f, 1.0f, 0.5f );
 					}
 					
-					MenuManager.instance.SetImageColor( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Image_CrystalC", col );
+					MenuManager.instance.SetImageColor( (int)MenuActions.MENUSCREEN.STATS, i, j, "Image_CrystalC", col );
 				}
 				else
 				{
 					string dash = "-";
 					
-					MenuManager.instance.SetLabelText( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Text_Score",
+					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Score",
 						dash.ToString().PadLeft(7) );
-					MenuManager.instance.SetLabelText( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Text_Coins",
+					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Coins",
 						dash.ToString().PadLeft(3) );
-					MenuManager.instance.SetLabelText( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Text_Time",
+					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Time",
 						dash.ToString().PadLeft(3) );
 					
 					Color col;
 					
 					col = new Vector4( 1.0f, 0.25f, 0.25f, 0.5f );
-					MenuManager.instance.SetImageColor( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Image_CrystalA", col );
+					MenuManager.instance.SetImageColor( (int)MenuActions.MENUSCREEN.STATS, i, j, "Image_CrystalA", col );
 					
 					col = new Vector4( 0.25f, 1.0f, 0.25f, 0.5f );
-					MenuManager.instance.SetImageColor( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Image_CrystalB", col );
+					MenuManager.instance.SetImageColor( (int)MenuActions.MENUSCREEN.STATS, i, j, "Image_CrystalB", col );
 					
 					col = new Vector4( 0.25f, 0.25f, 1.0f, 0.5f );
-					MenuManager.instance.SetImageColor( (int)MenuActions.MENU.MENU_OVERVIEW, i, j, "Image_CrystalC", col );
+					MenuManager.instance.SetImageColor( (int)MenuActions.MENUSCREEN.STATS, i, j, "Image_CrystalC", col );
 				}
 			}
 		}

@@ -53,7 +53,7 @@ public class GraphicsControl : MonoBehaviour {
             bResetResolution = false;
         }
 
-        if( !MenuManager.instance || MenuManager.instance.currentScreen != MenuManager.MENU_SCREENS.INGAME ) {
+        if( !MenuManager.instance || MenuManager.instance.currentScreen != (int)MenuActions.MENUSCREEN.NONE ) {
             if( Input.GetKeyDown( keyQualityLow ) ) {
                 if( QualitySettings.GetQualityLevel() != lowQualityIndex ) {
                     Debug.Log( "GraphicsControl: set low quality" );

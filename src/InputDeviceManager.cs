@@ -131,7 +131,7 @@ public class InputDeviceManager : MonoBehaviour {
         for (int i = 0; i < aPredefinedInputDevices.Length; ++i) {
             Debug.Log("InputDeviceManager: Start(): add input device: " + aPredefinedInputDevices[i]);
 
-            if (aPredefinedInputDevices[i].eInputType == INPUT_TYPE.KEYBOARD) {
+            if (aPredefinedInputDevices[i].eInputType == InputDevice.INPUT_TYPE.KEYBOARD) {
                 aPredefinedKeyboardLayouts.Add(aPredefinedInputDevices[i]);
                 aPredefinedInputDevices[i].transform.parent = predefinedKeyboardLayoutsGO.transform;
             }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AssemblyCSharp;
 
 public class MenuActions : MonoBehaviour
 {
@@ -76,7 +75,7 @@ public class MenuActions : MonoBehaviour
 		{
 			if (timeButtonDownSlot[i] > 0.0f)
 			{
-				if (Time.unscaledTime - timeButtonDownSlot[i] > 2.0f)
+				if (Time.unscaledTime - timeButtonDownSlot[i] > resetSlotTime)
 				{
 					timeButtonDownSlot[i] = 0.0f;
 					AudioManager.instance.PlaySound("MenuSelect2D");

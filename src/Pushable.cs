@@ -673,6 +673,8 @@ public class Pushable : MonoBehaviour
 			this.gravityVelocity = -this.upDirection * this.maxFallingSpeed * this.maxFallingSpeedFactor;
 			this.gravityVelocityCorrected = this.gravityVelocity;
 		}
+		this.currentFallingSpeed = Vector3.Dot(this.gravityVelocityCorrected, -this.upDirection);
+		this.currentFallingMovement = this.currentFallingSpeed * Time.deltaTime;
 	}
 
 	private void prUpdateGravityMovement()

@@ -165,7 +165,7 @@ public class UniversalAnimator3D : MonoBehaviour {
 			characterAnimation.CrossFade(clipNameClimbing90Left, crossFadeTimeClimbing90Left);
 			currentClip = clipNameClimbing90Left;
 		}
-		else if (universalController.animationState == UniversalController3D.ANIMATIONSTATE.IDLE)
+		else if (universalController.animationState == UniversalController3D.ANIMATIONSTATE.STANDING)
 		{
 			characterAnimation.CrossFade(clipNameIdle, crossFadeTimeIdle);
 			currentClip = clipNameIdle;

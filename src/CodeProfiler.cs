@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CodeProfiler : MonoBehaviour
+{
+	public static bool isAwake = false;
+
+	static Dictionary<string, float> beginTimes = new Dictionary<string, float>();
+
+	void Awake()
+	{
+		isAwake = true;
+	}
+
+	public static void Begin(string name)
+	{
+		beginTimes[name] = Time.realtimeSinceStartup;
+	}
+}

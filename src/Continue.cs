@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Continue : MonoBehaviour
+{
+	public int continueNumber = 0;
+}
