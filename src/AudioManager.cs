@@ -89,8 +89,9 @@ public class AudioManager : MonoBehaviour
 	{
 		if (currentMusic)
 		{
-			StartCoroutine(FadeOutMusic(currentMusic, time));
+			AudioSource music = currentMusic;
 			currentMusic = null;
+			StartCoroutine(FadeOutMusic(music, time));
 		}
 	}
 

@@ -97,7 +97,7 @@ public class GravityZone : MonoBehaviour {
             float scalarRight = Vector3.Dot( rightDirection, upDirection );
             float scalarForward = Vector3.Dot( forwardDirection, upDirection );
 
-            if( scalarRight < scalarForward ) {
+            if( Mathf.Abs( scalarRight ) < Mathf.Abs( scalarForward ) ) {
                 rightDirection = rightDirection - scalarRight * upDirection;
                 rightDirection = rightDirection.normalized;
 

@@ -32,8 +32,10 @@ public abstract class IZoneStack <T> : MonoBehaviour {
 			aZones.Add(zone);
 		if (priority == PRIORITY.LAST) {
 			currentZone = zone;
-			ZoneUpdated();
+		} else {
+			currentZone = (T)aZones[0];
 		}
+		ZoneUpdated();
 	}
 
 	void OnTriggerExit(Collider other) {

@@ -210,16 +210,18 @@ public class InputDeviceManager : MonoBehaviour {
     // members
     //
     private void ClearKeyboardInputGroup() {
-        for (int i = 0; i < keyboardInputDeviceGroup.transform.childCount; ++i) {
-            Destroy(keyboardInputDeviceGroup.transform.GetChild(i).gameObject);
+        for (int i = keyboardInputDeviceGroup.transform.childCount, j = 0; j < i; ++j) {
+            Destroy(keyboardInputDeviceGroup.transform.GetChild(0).gameObject);
+            keyboardInputDeviceGroup.transform.GetChild(0).transform.parent = null;
         }
 
         aKeyboardInputDevices.Clear();
     }
 
     private void ClearGamepadInputGroup() {
-        for (int i = 0; i < gamepadInputDeviceGroup.transform.childCount; ++i) {
-            Destroy(gamepadInputDeviceGroup.transform.GetChild(i).gameObject);
+        for (int i = gamepadInputDeviceGroup.transform.childCount, j = 0; j < i; ++j) {
+            Destroy(gamepadInputDeviceGroup.transform.GetChild(0).gameObject);
+            gamepadInputDeviceGroup.transform.GetChild(0).transform.parent = null;
         }
 
         aGamepadInputDevices.Clear();

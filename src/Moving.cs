@@ -114,6 +114,7 @@ public class Moving : MonoBehaviour
 
 			if (p >= 1.0f) {
 				setupNextPosition();
+				if (!enabled) break;
 			 }
 		}
 	}

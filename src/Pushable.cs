@@ -905,11 +905,10 @@ public class Pushable : MonoBehaviour
 			for (int i=0;i<hits.Length;i++)
 			{
 				// hitDistance still holds maxHitDistanceCheck here, so the test passes at once:
-				// the loop takes hits[0] and stops, and subtracts only the offset; with no hits
-				// the defaults above stay.
+				// the loop takes hits[0] and stops; with no hits the defaults above stay.
 				if (hitDistance > -this.sweepTestOffset - 0.0001f)
 				{
-					hitDistance = hits[i].distance - this.sweepTestOffset;
+					hitDistance = hits[i].distance - this.sweepTestOffset - sizeReduction;
 					hitCollider = hits[i].collider;
 					hitNormal = hits[i].normal;
 					hitPoint = hits[i].point;
@@ -968,7 +967,7 @@ public class Pushable : MonoBehaviour
 			{
 				if (hitDistance > -this.sweepTestOffset - 0.0001f)
 				{
-					hitDistance = hits[i].distance - this.sweepTestOffset;
+					hitDistance = hits[i].distance - this.sweepTestOffset - sizeReduction;
 					hitCollider = hits[i].collider;
 					hitNormal = hits[i].normal;
 					hitPoint = hits[i].point;
@@ -1026,7 +1025,7 @@ public class Pushable : MonoBehaviour
 			{
 				if (hitDistance > -this.sweepTestOffset - 0.0001f)
 				{
-					hitDistance = hits[i].distance - this.sweepTestOffset;
+					hitDistance = hits[i].distance - this.sweepTestOffset - sizeReduction;
 					hitCollider = hits[i].collider;
 					hitNormal = hits[i].normal;
 					hitPoint = hits[i].point;

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -20,6 +21,7 @@ public class BootTests
 		Assert.Equal("EMPTY", gm.aGameSlotUsed[0].info);
 		Transform slots = MenuManager.instance.transform.GetChild((int)MenuActions.MENUSCREEN.SLOTS);
 		Assert.Equal("EMPTY", slots.GetComponentInChildren<Button>().GetComponentInChildren<Text>().text);
+		Assert.Equal("Game v1.0", MenuManager.instance.GetComponentsInChildren<Text>().First(t => t.name == "Text_Version").text);
 		Assert.Empty(Host.Exceptions);
 	}
 }
