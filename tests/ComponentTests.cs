@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -51,16 +50,6 @@ public class ComponentTests
 		t.localPosition = at;
 		t.localRotation = Quaternion.AngleAxis(yaw, Vector3.up);
 		t.localScale = Vector3.one * scale;
-	}
-
-	static string Logged(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
 	}
 
 	[Theory]
@@ -294,7 +283,7 @@ public class ComponentTests
 		Host.Reset();
 		LevelEventTrigger trigger = null;
 		Host.Build(() => trigger = Trigger("Event", Vector3.zero, 2, typeof(LevelEventTrigger)).GetComponent<LevelEventTrigger>());
-		Assert.Contains("ERROR: LevelEventTrigger: Start(): no LevelManager found!", Logged(() => Host.Frame()));
+		Assert.Contains("ERROR: LevelEventTrigger: Start(): no LevelManager found!", Game.Logged(() => Host.Frame()));
 		Assert.False(trigger.enabled);
 	}
 

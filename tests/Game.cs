@@ -1,4 +1,5 @@
 // Test helpers: the game started from the example host's scenes, keys tapped and held, PlayerPrefs in a temporary file.
+using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -7,15 +8,39 @@ using Xunit;
 
 public static class Game
 {
-	public static void Boot()
+	public static readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId + ".txt");
+
+	/// <summary>The boot scene, with what a test adds to it before it wakes, run to the main menu.</summary>
+	public static void Boot(Action add = null)
 	{
 		Host.Reset();
-		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
-		File.Delete(prefs);
-		Host.SetPlayerPrefsPath(prefs);
+		File.Delete(PrefsFile);
+		Host.SetPlayerPrefsPath(PrefsFile);
 		Scenes.Register();
-		Host.Load(Scenes.Boot);
+		Host.Build(() =>
+		{
+			Host.Load(Scenes.Boot);
+			add?.Invoke();
+		});
 		Host.Frames(120);
+	}
+
+	public static GameObject Block(Vector3 position, Vector3 scale)
+	{
+		GameObject g = new GameObject("Block", typeof(BoxCollider));
+		g.transform.position = position;
+		g.transform.localScale = scale;
+		return g;
+	}
+
+	public static string Logged(Action action)
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
 	}
 
 	public static void Tap(string key, int after = 10)

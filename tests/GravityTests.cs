@@ -3,14 +3,6 @@ using Xunit;
 
 public class GravityTests
 {
-	static GameObject Block(Vector3 position, Vector3 scale)
-	{
-		GameObject g = new GameObject("Block", typeof(BoxCollider));
-		g.transform.position = position;
-		g.transform.localScale = scale;
-		return g;
-	}
-
 	static Pushable Body(Vector3 position)
 	{
 		Pushable p = new GameObject("Body", typeof(BoxCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(GravityObject), typeof(Pushable)).GetComponent<Pushable>();
@@ -42,8 +34,8 @@ public class GravityTests
 		Pushable body = null;
 		Host.Build(() =>
 		{
-			Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
-			Block(new Vector3(0, 20.5f, 0), new Vector3(100, 1, 100));
+			Game.Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+			Game.Block(new Vector3(0, 20.5f, 0), new Vector3(100, 1, 100));
 			Zone(GravityZone.DIRECTION_TYPE.SINGLE_STATIC, new Vector3(0, 10, 10), new Vector3(10, 20, 10), 0, true);
 			body = Body(new Vector3(0, 0.5f, 0));
 			body.performTestMovement = true;
@@ -94,8 +86,8 @@ public class GravityTests
 		Pushable body = null;
 		Host.Build(() =>
 		{
-			Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
-			Block(new Vector3(0, 20.5f, 0), new Vector3(100, 1, 100));
+			Game.Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+			Game.Block(new Vector3(0, 20.5f, 0), new Vector3(100, 1, 100));
 			zone = Zone(type, new Vector3(0, 10, 0), new Vector3(40, 20, 40));
 			body = Body(new Vector3(0, 0.5f, 0));
 		});
@@ -118,7 +110,7 @@ public class GravityTests
 		Pushable body = null;
 		Host.Build(() =>
 		{
-			Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+			Game.Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 			Zone(GravityZone.DIRECTION_TYPE.TOWARDS_CENTER, new Vector3(0, 0.5f, 0), new Vector3(40, 40, 40));
 			body = Body(new Vector3(x, 0.5f, z));
 		});

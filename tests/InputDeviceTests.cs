@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 using IDM = InputDeviceManager;
@@ -32,16 +31,6 @@ public class InputDeviceTests
 		});
 		Host.Frame();
 		return idm;
-	}
-
-	static string Logged(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); }
-		finally { Console.SetOut(console); }
-		return log.ToString();
 	}
 
 	[Fact]
@@ -112,7 +101,7 @@ public class InputDeviceTests
 		Assert.False(keys.GetButton("jump"));
 		Assert.True(group.GetButton("jump", out index));
 		Assert.Equal(1, index);
-		Assert.Contains("EXCEPTION: InputDevice:", Logged(() => Assert.False(keys.GetButton("fly"))));
+		Assert.Contains("EXCEPTION: InputDevice:", Game.Logged(() => Assert.False(keys.GetButton("fly"))));
 	}
 
 	[Fact]
@@ -157,7 +146,7 @@ public class InputDeviceTests
 		void Refused(Func<bool> call, string line)
 		{
 			bool result = true;
-			Assert.Contains("ERROR: InputDeviceManager: " + line, Logged(() => result = call()));
+			Assert.Contains("ERROR: InputDeviceManager: " + line, Game.Logged(() => result = call()));
 			Assert.False(result);
 		}
 		Refused(() => idm.AssignPredefinedLayoutKeyboard(2, 0), "AssignPredefinedLayoutKeyboard(): keyboardIndex not available: 2");

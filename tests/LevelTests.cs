@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -137,19 +136,15 @@ public class LevelTests
 	[Fact]
 	public void SelectorOfALevelNeedingMoreCoinsStaysLockedAndCannotBeEntered()
 	{
-		Host.Reset();
-		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
-		File.Delete(prefs);
-		Host.SetPlayerPrefsPath(prefs);
-		Scenes.Register();
-		Host.Load(Scenes.Boot);
-		LevelInfo far = Scenes.Node("Level_2", GameObject.Find("World_1").transform).AddComponent<LevelInfo>();
-		far.name = "Far Away";
-		far.scene = Scenes.Level;
-		far.coinsRequired = 5;
-		Transform statsRows = GameObject.Find("Panel_Menu").transform;
-		UnityEngine.Object.Instantiate(statsRows.GetChild(0).gameObject).transform.SetParent(statsRows, false);
-		Host.Frames(120);
+		Game.Boot(() =>
+		{
+			LevelInfo far = Scenes.Node("Level_2", GameObject.Find("World_1").transform).AddComponent<LevelInfo>();
+			far.name = "Far Away";
+			far.scene = Scenes.Level;
+			far.coinsRequired = 5;
+			Transform statsRows = GameObject.Find("Panel_Menu").transform;
+			UnityEngine.Object.Instantiate(statsRows.GetChild(0).gameObject).transform.SetParent(statsRows, false);
+		});
 		Game.Tap("space");
 		Game.Tap("space");
 		Game.Tap("space", 0);

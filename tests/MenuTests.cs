@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,19 +10,12 @@ using IT = InputDeviceManager.INPUT_TYPE;
 
 public class MenuTests
 {
-	static readonly string prefsFile = Path.Combine(Path.GetTempPath(), "menu-tests-prefs-" + Environment.ProcessId + ".txt");
-
 	/// <summary>The boot scene, optionally with a second world "Ice Caves" (1 coin, one level of 1 coin) and a stats subscreen for it, and PlayerPrefs set before start.</summary>
 	internal static void Boot(bool secondWorld, params (string key, int value)[] prefs)
 	{
-		Host.Reset();
-		File.Delete(prefsFile);
-		Host.SetPlayerPrefsPath(prefsFile);
-		foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
-		Scenes.Register();
-		Host.Build(() =>
+		Game.Boot(() =>
 		{
-			Host.Load(Scenes.Boot);
+			foreach (var p in prefs) PlayerPrefs.SetInt(p.key, p.value);
 			if (!secondWorld) return;
 			WorldInfo world = Scenes.Node("World_2", GameObject.Find("GameManager").transform).AddComponent<WorldInfo>();
 			world.name = "Ice Caves";
@@ -38,7 +30,6 @@ public class MenuTests
 			sub.name = "Panel_SubScreen";
 			sub.transform.SetParent(transition, false);
 		});
-		Host.Frames(120);
 	}
 
 	static S Screen { get { return (S)MenuManager.instance.currentScreen; } }
@@ -191,7 +182,7 @@ public class MenuTests
 
 		Assert.Equal(GameManager.GAMESTATUS.MENU_MAIN, GameManager.instance.GameStatus);
 		Assert.Equal(Scenes.Menu, SceneManager.GetActiveScene().name);
-		Host.SetPlayerPrefsPath(prefsFile);
+		Host.SetPlayerPrefsPath(Game.PrefsFile);
 		Assert.Equal(1, PlayerPrefs.GetInt("0_used"));
 		Assert.Equal(3, PlayerPrefs.GetInt("0_lives"));
 		Assert.Equal(1, PlayerPrefs.GetInt("0_0_0_unlocked"));

@@ -3,17 +3,9 @@ using Xunit;
 
 public class PushableTests
 {
-	static GameObject Block(Vector3 position, Vector3 scale)
-	{
-		GameObject g = new GameObject("Block", typeof(BoxCollider));
-		g.transform.position = position;
-		g.transform.localScale = scale;
-		return g;
-	}
-
 	static void Ground()
 	{
-		Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+		Game.Block(new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 	}
 
 	static Pushable Box(Vector3 position, Vector3 velocity = default(Vector3), float min = 1, float max = 2)
@@ -84,7 +76,7 @@ public class PushableTests
 		Pushable box = null;
 		Host.Build(() =>
 		{
-			platform = Block(new Vector3(0, 5, 0), new Vector3(4, 1, 4));
+			platform = Game.Block(new Vector3(0, 5, 0), new Vector3(4, 1, 4));
 			box = Box(new Vector3(0, 6, 0));
 		});
 		Host.Frames(5);
@@ -132,7 +124,7 @@ public class PushableTests
 		Host.Build(() =>
 		{
 			Ground();
-			Block(new Vector3(-1.5f, 2, 0), new Vector3(1, 4, 20));
+			Game.Block(new Vector3(-1.5f, 2, 0), new Vector3(1, 4, 20));
 			box = Box(new Vector3(0, 0.5f, 0), new Vector3(-4, 0, 4));
 		});
 		Host.Frames(60);
@@ -152,7 +144,7 @@ public class PushableTests
 		Host.Build(() =>
 		{
 			Ground();
-			Block(new Vector3(3.5f, height / 2, 0), new Vector3(4, height, 4));
+			Game.Block(new Vector3(3.5f, height / 2, 0), new Vector3(4, height, 4));
 			box = Box(new Vector3(0, 0.5f, 0), new Vector3(4, 0, 0));
 		});
 		Host.Frames(45);
@@ -169,7 +161,7 @@ public class PushableTests
 		Host.Build(() =>
 		{
 			Ground();
-			Block(new Vector3(3.5f, 0.5f, 0), new Vector3(1, 1, 4));
+			Game.Block(new Vector3(3.5f, 0.5f, 0), new Vector3(1, 1, 4));
 			pusher = Box(new Vector3(0, 0.5f, 0), new Vector3(30, 0, 0));
 			pusher.testForced = true;
 			box = Box(new Vector3(1.9f, 0.5f, 0));
@@ -190,7 +182,7 @@ public class PushableTests
 		Host.Build(() =>
 		{
 			Ground();
-			Block(new Vector3(-21, 0.5f, 0), new Vector3(1, 1, 1));
+			Game.Block(new Vector3(-21, 0.5f, 0), new Vector3(1, 1, 1));
 			box = Box(new Vector3(-19.98f, 0.5f, 0));
 			box.axisAlignedPushes = axisAlignedPushes;
 		});

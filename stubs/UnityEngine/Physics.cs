@@ -22,16 +22,6 @@ namespace UnityEngine
 
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
-		public Bounds bounds
-		{
-			get
-			{
-				Vector3 lo, hi;
-				Box(out lo, out hi);
-				return new Bounds((lo + hi) * 0.5f, hi - lo);
-			}
-		}
-
 		internal abstract Vector3 Centre { get; }
 
 		// Half extents for the given (positive) world scale.

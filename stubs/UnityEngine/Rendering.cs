@@ -101,7 +101,6 @@ namespace UnityEngine
 		}
 
 		public void CrossFade(string animation, float fadeLength = 0.3f) { HostLastCrossFade = animation; }
-		public bool IsPlaying(string name) { return name == HostLastCrossFade; }
 	}
 
 	public class ParticleSystem : Component
