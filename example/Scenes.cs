@@ -12,7 +12,7 @@ public static class Scenes
 	public static void Register()
 	{
 		Host.RegisterScene(Boot, BuildBoot);
-		Host.RegisterScene(Menu, () => Node("Menu Camera", null, typeof(Camera)));
+		Host.RegisterScene(Menu, () => { });
 		Host.RegisterScene(World, () => BuildPlayground(0, "WorldMusic", BuildWorld));
 		Host.RegisterScene(Level, () => BuildPlayground(200, "LevelMusic", BuildLevel));
 	}
