@@ -23,10 +23,7 @@ namespace UnityEngine
 		public static void Break() { }
 	}
 
-	public struct LayerMask
-	{
-		public int value;
-	}
+	public struct LayerMask { }
 
 	public class YieldInstruction { }
 
