@@ -183,22 +183,24 @@ public static class Scenes
 				Selector(screen, "Selector_LayoutName", a.SelectorChangedControlsLayoutName);
 				break;
 			case MenuActions.MENUSCREEN.RESETSLOT:
-				Button(screen, "Yes", a.ButtonClickedResetSlotYes);
-				Button(screen, "No", a.ButtonClickedResetSlotNo);
+				Confirm(screen, a.ButtonClickedResetSlotYes, a.ButtonClickedResetSlotNo);
 				break;
 			case MenuActions.MENUSCREEN.RESTARTLEVEL:
-				Button(screen, "Yes", a.ButtonClickedRestartLevelYes);
-				Button(screen, "No", a.ButtonClickedRestartLevelNo);
+				Confirm(screen, a.ButtonClickedRestartLevelYes, a.ButtonClickedRestartLevelNo);
 				break;
 			case MenuActions.MENUSCREEN.RETURNTOWORLD:
-				Button(screen, "Yes", a.ButtonClickedReturnToWorldYes);
-				Button(screen, "No", a.ButtonClickedReturnToWorldNo);
+				Confirm(screen, a.ButtonClickedReturnToWorldYes, a.ButtonClickedReturnToWorldNo);
 				break;
 			case MenuActions.MENUSCREEN.QUITGAME:
-				Button(screen, "Yes", a.ButtonClickedQuitGameYes);
-				Button(screen, "No", a.ButtonClickedQuitGameNo);
+				Confirm(screen, a.ButtonClickedQuitGameYes, a.ButtonClickedQuitGameNo);
 				break;
 		}
+	}
+
+	static void Confirm(Transform screen, UnityAction yes, UnityAction no)
+	{
+		Button(screen, "Yes", yes);
+		Button(screen, "No", no);
 	}
 
 	static void Slider(Transform screen, string name, float max, UnityAction<float> onChanged)

@@ -9,16 +9,8 @@ public class ControllerTests
 	// the example's character, read from its UniversalControllerInput3D keys (arrows, a run, d jump, s crouch)
 	internal static UniversalController3D Character(Vector3 position)
 	{
-		GameObject c = new GameObject("Character", typeof(CapsuleCollider), typeof(Rigidbody), typeof(GravityObject), typeof(Pushable),
-			typeof(UniversalController3D), typeof(UniversalAnimator3D), typeof(UniversalControllerInput3D));
-		c.tag = "Player";
-		c.transform.position = position;
-		Pushable p = c.GetComponent<Pushable>();
-		p.colliderType = Pushable.COLLIDER_TYPE.CAPSULE;
-		p.applyInternalMovement = true;
-		p.internalMinStrength = 2;
-		p.internalMaxStrength = 4;
-		new GameObject("Mesh", typeof(SkinnedMeshRenderer), typeof(Animation)).transform.SetParent(c.transform, false);
+		GameObject c = UnityEngine.Object.Instantiate(Scenes.Character(), position, Quaternion.identity);
+		c.AddComponent<UniversalControllerInput3D>();
 		UniversalController3D controller = c.GetComponent<UniversalController3D>();
 		controller.movementInputMode = UniversalController3D.MOVEMENT_INPUTMODE.ABSOLUTE;
 		return controller;
@@ -362,7 +354,7 @@ public class ControllerTests
 	{
 		UniversalController3D c = Scene(2.5f, () =>
 		{
-			GameObject.Find("Character").transform.rotation = Quaternion.AngleAxis(-90, Vector3.up);
+			GameObject.FindWithTag("Player").transform.rotation = Quaternion.AngleAxis(-90, Vector3.up);
 			new GameObject("Camera").transform.rotation = Quaternion.AngleAxis(90, Vector3.up) * Quaternion.AngleAxis(20, Vector3.right);
 		});
 		c.movementInputMode = mode;
