@@ -1,5 +1,5 @@
 // The example host: starts the game on the Unity stand-in, runs frames and feeds keys read from standard input.
-// Each input line is "<keys joined by +, or -> <frames>"; the keys are held for those frames, then released.
+// Each input line is "<keys joined by +, or -> <frames>" (frames the last word, key names may hold a space); the keys are held for those frames, then released.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -18,13 +18,15 @@ public static class Program
 		while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
 		{
 			string[] parts = line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			if (parts.Length != 2) continue;
-			string[] keys = parts[0] == "-" ? new string[0] : parts[0].Split('+');
+			if (parts.Length < 2) continue;
+			string held = string.Join(" ", parts, 0, parts.Length - 1);
+			string[] keys = held == "-" ? new string[0] : held.Split('+');
 			foreach (string key in keys) Host.Press(key);
-			Host.Frames(int.Parse(parts[1]));
+			Host.Frames(int.Parse(parts[parts.Length - 1]));
 			foreach (string key in keys) Host.Release(key);
 			Console.WriteLine(Status());
 		}
+		PlayerPrefs.Save();
 	}
 
 	public static string Status()

@@ -623,7 +623,7 @@ public class MenuManager : MonoBehaviour
             numSubScreens = maxSubScreens;
         }
 
-        Image[] aImages = ((GameObject)aScreens[screenIndex]).GetComponentsInChildren<Image>();
+        Image[] aImages = ((GameObject)aScreens[screenIndex]).GetComponentsInChildren<Image>(true);
         currentArrowLeft = null;
         currentArrowRight = null;
         for (int i = 0; i < aImages.Length; i++)

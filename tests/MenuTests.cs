@@ -496,6 +496,14 @@ public class MenuTests
 		Assert.False(Arrow("Image_ArrowLeft") || Arrow("Image_ArrowRight"));
 		Game.Tap("right");
 		Assert.Equal(0, MenuManager.instance.currentSubScreen);
+
+		// the coin of world 1's level unlocks world 2: the hidden arrows come back
+		GameManager.instance.LevelCompleted(1, 1, 42, 5100, 1, new bool[LevelManager.numberOfCrystals], 0, 0);
+		GameManager.instance.UpdateTotalStats();
+		GameManager.instance.UnlockLevels();
+		MenuActions.instance.ButtonClickedWorldStats();
+		Assert.Equal(2, MenuManager.instance.numSubScreens);
+		Assert.True(Arrow("Image_ArrowLeft") && Arrow("Image_ArrowRight"));
 	}
 	#endregion
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: math value types (Vector3, Vector4, Quaternion, Mathf, Color, Matrix4x4, Rect, Bounds, Resolution).
 using System;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -65,6 +66,7 @@ namespace UnityEngine
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 	}
 
 	public struct Vector4
