@@ -68,7 +68,7 @@ public class GravityZone : MonoBehaviour {
                 upDirection.z = zPower + sidesSize.z / 2;
             }
 
-            upDirection = upDirection.normalized;
+            upDirection = ( transform.right * upDirection.x + transform.up * upDirection.y + transform.forward * upDirection.z ).normalized;
 
         } else if( gravityType == DIRECTION_TYPE.ELLIPSOID || gravityType == DIRECTION_TYPE.TOWARDS_CENTER ) {
             if( gravityType == DIRECTION_TYPE.ELLIPSOID ) {

@@ -36,7 +36,7 @@ public class Moving : MonoBehaviour
 		aScales = new ArrayList();
 
 		Transform positionParent = transform.Find("Positions");
-		if (positionParent == null) {
+		if (positionParent == null || positionParent.Find("1") == null) {
 			Debug.Log("WARNING: Moving: Start(): no positions defined!");
 			enabled = false;
 			return;
@@ -114,7 +114,7 @@ public class Moving : MonoBehaviour
 
 			if (p >= 1.0f) {
 				setupNextPosition();
-				if (!enabled) break;
+				if (!enabled || float.IsInfinity(p)) break;
 			 }
 		}
 	}

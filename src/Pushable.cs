@@ -603,9 +603,9 @@ public class Pushable : MonoBehaviour
 				this.forwardDirection = this.gravityObject.forwardDirection;
 				this.timeLeftGravityChange = this.minGravityChangeTime;
 				// correct velocity (do not change velocity towards ground)
-				this.gravityVelocity = Vector3.Dot(this.gravityVelocity, this.upDirection) * this.upDirection;
 				this.internalVelocity += Vector3.Dot(this.gravityVelocity, this.rightDirection) * this.rightDirection;
 				this.internalVelocity += Vector3.Dot(this.gravityVelocity, this.forwardDirection) * this.forwardDirection;
+				this.gravityVelocity = Vector3.Dot(this.gravityVelocity, this.upDirection) * this.upDirection;
 				// update rotation
 				Vector3 flatForward = this.transform.forward - Vector3.Dot(this.transform.forward, this.upDirection) * this.upDirection;
 				// The current forward is projected onto the plane perpendicular to the new up,
@@ -904,15 +904,13 @@ public class Pushable : MonoBehaviour
 			hitPoint = Vector3.zero;
 			for (int i=0;i<hits.Length;i++)
 			{
-				// hitDistance still holds maxHitDistanceCheck here, so the test passes at once:
-				// the loop takes hits[0] and stops; with no hits the defaults above stay.
-				if (hitDistance > -this.sweepTestOffset - 0.0001f)
+				// The hits come in no order: the nearest is kept; with no hits the defaults above stay.
+				if (hitDistance > -this.sweepTestOffset - 0.0001f && hits[i].distance - this.sweepTestOffset - sizeReduction < hitDistance)
 				{
 					hitDistance = hits[i].distance - this.sweepTestOffset - sizeReduction;
 					hitCollider = hits[i].collider;
 					hitNormal = hits[i].normal;
 					hitPoint = hits[i].point;
-					break;
 				}
 			}
 		}
@@ -965,13 +963,12 @@ public class Pushable : MonoBehaviour
 			hitPoint = Vector3.zero;
 			for (int i=0;i<hits.Length;i++)
 			{
-				if (hitDistance > -this.sweepTestOffset - 0.0001f)
+				if (hitDistance > -this.sweepTestOffset - 0.0001f && hits[i].distance - this.sweepTestOffset - sizeReduction < hitDistance)
 				{
 					hitDistance = hits[i].distance - this.sweepTestOffset - sizeReduction;
 					hitCollider = hits[i].collider;
 					hitNormal = hits[i].normal;
 					hitPoint = hits[i].point;
-					break;
 				}
 			}
 		}
@@ -1023,13 +1020,12 @@ public class Pushable : MonoBehaviour
 			hitPoint = Vector3.zero;
 			for (int i=0;i<hits.Length;i++)
 			{
-				if (hitDistance > -this.sweepTestOffset - 0.0001f)
+				if (hitDistance > -this.sweepTestOffset - 0.0001f && hits[i].distance - this.sweepTestOffset - sizeReduction < hitDistance)
 				{
 					hitDistance = hits[i].distance - this.sweepTestOffset - sizeReduction;
 					hitCollider = hits[i].collider;
 					hitNormal = hits[i].normal;
 					hitPoint = hits[i].point;
-					break;
 				}
 			}
 		}

@@ -88,6 +88,26 @@ public class ComponentTests
 	}
 
 	[Fact]
+	public void PlatformWithoutStepTimeTakesAPositionAFrame()
+	{
+		Host.Reset();
+		Moving moving = null;
+		Host.Build(() =>
+		{
+			moving = new GameObject("Platform", typeof(Moving)).GetComponent<Moving>();
+			moving.stepTime = 0;
+			Transform positions = new GameObject("Positions").transform;
+			positions.SetParent(moving.transform, false);
+			Child(positions, "1", new Vector3(0, 0, 0));
+			Child(positions, "2", new Vector3(10, 0, 0));
+		});
+		Host.Frames(2);
+		Near(new Vector3(10, 0, 0), moving.transform.position);
+		Host.Frame();
+		Near(Vector3.zero, moving.transform.position);
+	}
+
+	[Fact]
 	public void HollowFadesWhilePlayersAreInside()
 	{
 		Host.Reset();

@@ -62,6 +62,7 @@ public class GravityTests
 	[InlineData(GravityZone.DIRECTION_TYPE.TOWARDS_CENTER, 0, true, -0.894f, -0.447f, 0)]
 	[InlineData(GravityZone.DIRECTION_TYPE.ELLIPSOID, 0, false, 0.707f, 0.707f, 0)]
 	[InlineData(GravityZone.DIRECTION_TYPE.SIDES, 0, false, 1, 0, 0)]
+	[InlineData(GravityZone.DIRECTION_TYPE.SIDES, 180, false, 1, 0, 0)]
 	public void ZoneTypesTurnTheBodysGravityFrame(GravityZone.DIRECTION_TYPE type, float angleZ, bool inverse, float x, float y, float z)
 	{
 		Host.Reset();

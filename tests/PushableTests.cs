@@ -51,6 +51,7 @@ public class PushableTests
 		Pushable box = null;
 		Host.Build(() =>
 		{
+			Game.Block(new Vector3(0, -2.5f, 0), new Vector3(100, 1, 100));
 			Ground();
 			box = Box(new Vector3(0, 30, 0));
 			box.sweepMethod = method;

@@ -84,12 +84,18 @@ namespace UnityEngine
 	{
 		public bool SweepTest(Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
 		{
-			RaycastHit[] hits = SweepTestAll(direction, maxDistance);
-			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
-			return hits.Length > 0;
+			hitInfo = new RaycastHit();
+			foreach (RaycastHit hit in SweepTestAll(direction, maxDistance))
+			{
+				if (hitInfo.collider == null || hit.distance < hitInfo.distance)
+				{
+					hitInfo = hit;
+				}
+			}
+			return hitInfo.collider != null;
 		}
 
-		// Every solid collider of another body the own solid boxes would touch within maxDistance, nearest first.
+		// Every solid collider of another body the own solid boxes would touch within maxDistance, in no order (as in the engine).
 		public RaycastHit[] SweepTestAll(Vector3 direction, float maxDistance = float.PositiveInfinity)
 		{
 			List<Collider> own = new List<Collider>();
@@ -137,7 +143,6 @@ namespace UnityEngine
 					hits.Add(best);
 				}
 			}
-			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
 			return hits.ToArray();
 		}
 	}
