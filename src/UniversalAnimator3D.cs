@@ -172,6 +172,7 @@ public class UniversalAnimator3D : MonoBehaviour {
 		}
 		else if (universalController.animationState == UniversalController3D.ANIMATIONSTATE.JUMPING)
 		{
+			characterAnimation[clipNameJumping].speed = clipSpeedJumping;
 			characterAnimation.CrossFade(clipNameJumping, crossFadeTimeJumping);
 			currentClip = clipNameJumping;
 		}
@@ -215,6 +216,7 @@ public class UniversalAnimator3D : MonoBehaviour {
 		}
 		else if (universalController.animationState == UniversalController3D.ANIMATIONSTATE.STAMPING_START)
 		{
+			characterAnimation[clipNameStampingStart].speed = clipSpeedStampingStart;
 			characterAnimation.CrossFade(clipNameStampingStart, crossFadeTimeStampingStart);
 			currentClip = clipNameStampingStart;
 		}

@@ -810,6 +810,10 @@ public class UniversalController3D : MonoBehaviour
                 pushable.restrictMovement = false;
             }
         }
+        else
+        {
+            pushable.restrictMovement = false;
+        }
         return true;
     }
 
@@ -944,6 +948,7 @@ public class UniversalController3D : MonoBehaviour
         bool bIsBraking = false;
         bool bIsSliding = false;
         isCrouching = false;
+        blockCrouchingInAir = false;
 
         float desiredSpeed = maxWalkingSpeed;
         if (alwaysRun || isButtonRun)
@@ -1662,6 +1667,8 @@ public class UniversalController3D : MonoBehaviour
 
         if (isInSwimZone)
         {
+            isStampingFinished = false;
+            isStampingStarted = false;
             movementState = MOVEMENTSTATE.SWIMMING;
         }
         else if (isStampingFinished && timeLeftStampingFinish == 0)

@@ -192,6 +192,14 @@ public class ControllerTests
 		Assert.Equal(AS.STAMPING_FINISH, c.animationState);
 		Host.Frames(16);
 		Assert.Equal(MS.WALKING, c.movementState);
+
+		// a crouch held into a jump still crouches in the air after the stamp
+		Host.Press("s");
+		Host.Frames(5);
+		Host.Press("d");
+		Host.Frames(5);
+		Assert.Equal(MS.AIRING, c.movementState);
+		Assert.True(c.isCrouching);
 	}
 
 	[Fact]
@@ -344,6 +352,10 @@ public class ControllerTests
 		Assert.True(c.transform.position.x > 2);
 		Assert.Equal(0, c.transform.position.z, 3);
 		Assert.Equal(0, c.pushable.internalVelocity.z, 3);
+
+		c.restrictMovement = false;
+		Host.Frames(30);
+		Assert.True(c.transform.position.z > 2);
 	}
 
 	[Theory]
