@@ -260,7 +260,7 @@ public class InputDeviceManager : MonoBehaviour {
             }
                         
             if (!inputDevice) {
-                inputDevice = new InputDevice();
+                inputDevice = new GameObject("InputDevice").AddComponent<InputDevice>();
 
                 aKeyboardInputDeviceLayoutLinks[i].layoutName = string.Empty;
                 aKeyboardInputDeviceLayoutLinks[i].inputType = INPUT_TYPE.KEYBOARD;
@@ -309,7 +309,7 @@ public class InputDeviceManager : MonoBehaviour {
             }
                         
             if (!inputDevice) {
-                inputDevice = new InputDevice();
+                inputDevice = new GameObject("InputDevice").AddComponent<InputDevice>();
                 
                 aGamepadInputDeviceLayoutLinks[i].layoutName = string.Empty;
                 aGamepadInputDeviceLayoutLinks[i].inputType = INPUT_TYPE.GAMEPAD;

@@ -138,6 +138,22 @@ public class InputDeviceTests
 	}
 
 	[Fact]
+	public void AnInputWithoutItsLayoutGetsAnEmptyDevice()
+	{
+		Host.Reset();
+		IDM idm = null;
+		Host.Build(() => idm = new GameObject("InputDeviceManager").AddComponent<IDM>());
+		Host.Frame();
+		Assert.True(idm.AddPlayerInput(0, IDM.INPUT_TYPE.KEYBOARD, 0));
+		Assert.True(idm.AddPlayerInput(0, IDM.INPUT_TYPE.GAMEPAD, 0));
+		Host.Press("space");
+		Host.Frame();
+
+		Assert.False(idm.GetButtonPlayer("jump", 0));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void BadIndicesAreRefusedWithALogLine()
 	{
 		IDM idm = Manager();
