@@ -6,6 +6,7 @@ public class CodeProfiler : MonoBehaviour
 	public static bool isAwake = false;
 
 	static Dictionary<string, float> beginTimes = new Dictionary<string, float>();
+	static Dictionary<string, float> sectionTimes = new Dictionary<string, float>();
 
 	void Awake()
 	{
@@ -15,5 +16,14 @@ public class CodeProfiler : MonoBehaviour
 	public static void Begin(string name)
 	{
 		beginTimes[name] = Time.realtimeSinceStartup;
+	}
+
+	public static void End(string name)
+	{
+		float beginTime;
+		if (beginTimes.TryGetValue(name, out beginTime))
+		{
+			sectionTimes[name] = Time.realtimeSinceStartup - beginTime;
+		}
 	}
 }

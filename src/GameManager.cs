@@ -486,6 +486,8 @@ public class GameManager : MonoBehaviour
 				aLevelInfo[i,j].time = 999;
 				aLevelInfo[i,j].score = 0;
 				aLevelInfo[i,j].coins = 0;
+				aLevelInfo[i,j].heartsLost = int.MaxValue;
+				aLevelInfo[i,j].livesLost = int.MaxValue;
 				
 				for( int k=0; k<LevelManager.numberOfCrystals; k++ )
 				{
@@ -935,8 +937,8 @@ public class GameManager : MonoBehaviour
 		fadeOpenMenuIndex = openMenuIndex;
 		fadeNextGameStatus = nextGameStatus;
 		
-		StopCoroutine( FadeToSceneCoroutine() );
-		StartCoroutine( FadeToSceneCoroutine() );
+		StopCoroutine( "FadeToSceneCoroutine" );
+		StartCoroutine( "FadeToSceneCoroutine" );
 	}
 	
 	IEnumerator FadeToSceneCoroutine()
@@ -1134,7 +1136,7 @@ public class GameManager : MonoBehaviour
 	{
 		for( int i=0; i<numWorlds; i++ )
 		{
-			if( totalCoins >= aWorldInfo[i].coinsRequired )
+			if( totalCoins >= aWorldInfo[i].coinsRequired && totalCrystals >= aWorldInfo[i].crystalsRequired )
 			{
 				if( aWorldInfo[i].unlocked == false )
 				{
@@ -1151,7 +1153,7 @@ public class GameManager : MonoBehaviour
 			
 			for( int j=0; j<aWorldInfo[i].numLevels; j++ )
 			{
-				if( totalCoins >= aLevelInfo[i,j].coinsRequired )
+				if( totalCoins >= aLevelInfo[i,j].coinsRequired && totalCrystals >= aLevelInfo[i,j].crystalsRequired )
 				{
 					if( aLevelInfo[i,j].unlocked == false )
 					{

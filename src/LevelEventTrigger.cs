@@ -18,7 +18,7 @@ public class LevelEventTrigger : MonoBehaviour
 
     void OnTriggerEnter(Collider collider)
     {
-        if (collider.CompareTag("Player"))
+        if (enabled && collider.CompareTag("Player"))
         {
             levelManager.EventTriggered(eGameEvent, collider);
         }

@@ -627,6 +627,8 @@ public class LevelManager : MonoBehaviour
 				aPlayer [i].transform.position = Vector3.MoveTowards (aPlayer [i].transform.position, newPosition, Time.deltaTime * relativeVelocity);
 			}
 			lastScaleFactor = currentScaleFactor;
+			if (timeElapsed >= time)
+				break;
 
 			timeElapsed += Time.deltaTime;
 			timeElapsed = Mathf.Min (timeElapsed, time);
@@ -657,7 +659,7 @@ public class LevelManager : MonoBehaviour
 		currentCoins++;
 		currentScore += 100;
 
-		if (currentCoins == coinsTotal)
+		if (currentCoins == coinsTotal && AudioManager.instance)
 		{
 			AudioManager.instance.PlaySoundEffect(AudioManager.SOUNDEFFECT.ALL_COINS_COLLECTED, coin.transform);
 		}
@@ -833,7 +835,7 @@ public class LevelManager : MonoBehaviour
 			}
 			else
 			{
-				Destroy(aEnemies[i]);
+				Destroy(aEnemies[i].gameObject);
 			}
 
 			if (i % destroysPerFrame == 0)
@@ -1010,6 +1012,7 @@ public class LevelManager : MonoBehaviour
 		{			
 			messageText.color = Color.yellow;
 			messageText.enabled = true;
+			messageText.text = message;
 			yield return new WaitForSeconds (time);
 			messageText.enabled = false;
 		}
@@ -1219,7 +1222,7 @@ public class LevelManager : MonoBehaviour
 
 		if (CodeProfiler.isAwake) 
 		{
-			CodeProfiler.Begin ("LevelManager::OnGui()");
+			CodeProfiler.End ("LevelManager::OnGui()");
 		}
 	}
 

@@ -103,7 +103,7 @@ public class MenuManager : MonoBehaviour
                         ((ArrayList)aaSubScreens[i]).Add(s);
                         ((ArrayList)aaSubScreenAnimators[i]).Add(s.GetComponent<Animator>());
                         // slide subscreens out, except the first one:
-                        if (j > 0)
+                        if (nSlideIns > 0)
                         {
                             ((Animator)((ArrayList)aaSubScreenAnimators[i])[nSlideIns]).SetInteger("slideState", (int)SLIDE_STATE.OUTSIDE);
                         }
@@ -118,6 +118,7 @@ public class MenuManager : MonoBehaviour
         {
             Debug.Log("ERROR: MenuManager: Start(): no screens found: " + this);
             enabled = false;
+            return;
         }
 
         // Visual
