@@ -232,9 +232,9 @@ public class InputDeviceManager : MonoBehaviour {
             InputDevice inputDevice = null;
 
             for (int j = 0; j < aPredefinedKeyboardLayouts.Count; ++j) {
-                string lp = aPredefinedKeyboardLayouts[j].name;
+                string layoutName = aPredefinedKeyboardLayouts[j].name;
 
-                if (aKeyboardInputDeviceLayoutLinks[i].layoutName == lp) {
+                if (aKeyboardInputDeviceLayoutLinks[i].layoutName == layoutName) {
                     inputDevice = Instantiate(aPredefinedKeyboardLayouts[j]);
                     inputDevice.gameObject.name = aPredefinedKeyboardLayouts[j].gameObject.name;
                     aKeyboardInputDeviceLayoutLinks[i].inputType = INPUT_TYPE.KEYBOARD;
@@ -246,9 +246,9 @@ public class InputDeviceManager : MonoBehaviour {
 
             if (!inputDevice) {
                 for (int j = 0; j < aCustomKeyboardLayouts.Count; ++j) {
-                    string dp = aCustomKeyboardLayouts[j].name;
+                    string layoutName = aCustomKeyboardLayouts[j].name;
 
-                    if (aKeyboardInputDeviceLayoutLinks[i].layoutName == dp) {
+                    if (aKeyboardInputDeviceLayoutLinks[i].layoutName == layoutName) {
                         inputDevice = Instantiate(aCustomKeyboardLayouts[j]);
                         inputDevice.gameObject.name = aCustomKeyboardLayouts[j].gameObject.name;
                         aKeyboardInputDeviceLayoutLinks[i].inputType = INPUT_TYPE.KEYBOARD;
@@ -281,9 +281,9 @@ public class InputDeviceManager : MonoBehaviour {
             InputDevice inputDevice = null;
 
             for (int j = 0; j < aPredefinedGamepadLayouts.Count; ++j) {
-                string lp = aPredefinedGamepadLayouts[j].name;
+                string layoutName = aPredefinedGamepadLayouts[j].name;
 
-                if (aGamepadInputDeviceLayoutLinks[i].layoutName == lp) {
+                if (aGamepadInputDeviceLayoutLinks[i].layoutName == layoutName) {
                     inputDevice = Instantiate(aPredefinedGamepadLayouts[j]);
                     inputDevice.gameObject.name = aPredefinedGamepadLayouts[j].gameObject.name;
                     aGamepadInputDeviceLayoutLinks[i].inputType = INPUT_TYPE.GAMEPAD;
@@ -295,9 +295,9 @@ public class InputDeviceManager : MonoBehaviour {
 
             if (!inputDevice) {
                 for (int j = 0; j < aCustomGamepadLayouts.Count; ++j) {
-                    string dp = aCustomGamepadLayouts[j].name;
+                    string layoutName = aCustomGamepadLayouts[j].name;
 
-                    if (aGamepadInputDeviceLayoutLinks[i].layoutName == dp) {
+                    if (aGamepadInputDeviceLayoutLinks[i].layoutName == layoutName) {
                         inputDevice = Instantiate(aCustomGamepadLayouts[j]);
                         inputDevice.gameObject.name = aCustomGamepadLayouts[j].gameObject.name;
                         aGamepadInputDeviceLayoutLinks[i].inputType = INPUT_TYPE.GAMEPAD;
@@ -512,8 +512,8 @@ public class InputDeviceManager : MonoBehaviour {
         }
 
         // Update/refresh input device
-        string lp = aPredefinedKeyboardLayouts[keyboardLayoutIndex].name;
-        aKeyboardInputDeviceLayoutLinks[keyboardIndex] = new CLayoutLink(INPUT_TYPE.KEYBOARD, LAYOUT_TYPE.PREDEFINED, keyboardLayoutIndex, lp);
+        string layoutName = aPredefinedKeyboardLayouts[keyboardLayoutIndex].name;
+        aKeyboardInputDeviceLayoutLinks[keyboardIndex] = new CLayoutLink(INPUT_TYPE.KEYBOARD, LAYOUT_TYPE.PREDEFINED, keyboardLayoutIndex, layoutName);
         UpdateKeyboardInputGroup();
         UpdateAllPlayerInputGroups();
         return true;
@@ -531,8 +531,8 @@ public class InputDeviceManager : MonoBehaviour {
         }
 
         // Update/refresh input device
-        string dp = aCustomKeyboardLayouts[keyboardLayoutIndex].name;
-        aKeyboardInputDeviceLayoutLinks[keyboardIndex] = new CLayoutLink(INPUT_TYPE.KEYBOARD, LAYOUT_TYPE.CUSTOM, keyboardLayoutIndex, dp);
+        string layoutName = aCustomKeyboardLayouts[keyboardLayoutIndex].name;
+        aKeyboardInputDeviceLayoutLinks[keyboardIndex] = new CLayoutLink(INPUT_TYPE.KEYBOARD, LAYOUT_TYPE.CUSTOM, keyboardLayoutIndex, layoutName);
         UpdateKeyboardInputGroup();
         UpdateAllPlayerInputGroups();
         return true;
@@ -550,8 +550,8 @@ public class InputDeviceManager : MonoBehaviour {
         }
 
         // Update/refresh input device
-        string lp = aPredefinedGamepadLayouts[gamepadLayoutIndex].name;
-        aGamepadInputDeviceLayoutLinks[gamepadIndex] = new CLayoutLink(INPUT_TYPE.GAMEPAD, LAYOUT_TYPE.PREDEFINED, gamepadLayoutIndex, lp);
+        string layoutName = aPredefinedGamepadLayouts[gamepadLayoutIndex].name;
+        aGamepadInputDeviceLayoutLinks[gamepadIndex] = new CLayoutLink(INPUT_TYPE.GAMEPAD, LAYOUT_TYPE.PREDEFINED, gamepadLayoutIndex, layoutName);
         UpdateGamepadInputGroup();
         UpdateAllPlayerInputGroups();
         return true;
@@ -569,8 +569,8 @@ public class InputDeviceManager : MonoBehaviour {
         }
 
         // Update/refresh input device
-        string gp = aCustomGamepadLayouts[gamepadLayoutIndex].name;
-        aGamepadInputDeviceLayoutLinks[gamepadIndex] = new CLayoutLink(INPUT_TYPE.GAMEPAD, LAYOUT_TYPE.CUSTOM, gamepadLayoutIndex, gp);
+        string layoutName = aCustomGamepadLayouts[gamepadLayoutIndex].name;
+        aGamepadInputDeviceLayoutLinks[gamepadIndex] = new CLayoutLink(INPUT_TYPE.GAMEPAD, LAYOUT_TYPE.CUSTOM, gamepadLayoutIndex, layoutName);
         UpdateGamepadInputGroup();
         UpdateAllPlayerInputGroups();
         return true;

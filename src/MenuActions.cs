@@ -312,10 +312,10 @@ public class MenuActions : MonoBehaviour
 		if (!isValid) return;
 		
 		AudioManager.instance.PlaySound("MenuOpen2D");
-		string playerName = string.Empty;
+		string buttonId = string.Empty;
 		int inputIndex = 0;
 		InputDeviceManager.INPUT_TYPE inputType = InputDeviceManager.INPUT_TYPE.KEYBOARD;
-		if (InputDeviceManager.instance.GetButtonDown(out playerName, out inputType, out inputIndex))
+		if (InputDeviceManager.instance.GetButtonDown(out buttonId, out inputType, out inputIndex))
 		{
 			InputDeviceManager.instance.ClearPlayerInputs(0);
 			InputDeviceManager.instance.AddPlayerInput(0, inputType, inputIndex);
@@ -429,11 +429,11 @@ public class MenuActions : MonoBehaviour
 		
 		bool valid = true;
 		
-		string firstPlayerName = string.Empty;
-		InputDeviceManager.INPUT_TYPE type1 = InputDeviceManager.INPUT_TYPE.KEYBOARD;
-		int num1 = 0;
-		InputDeviceManager.INPUT_TYPE type2 = InputDeviceManager.INPUT_TYPE.KEYBOARD;
-		int num2 = 0;
+		string buttonId = string.Empty;
+		InputDeviceManager.INPUT_TYPE player1InputType = InputDeviceManager.INPUT_TYPE.KEYBOARD;
+		int player1InputIndex = 0;
+		InputDeviceManager.INPUT_TYPE pressedInputType = InputDeviceManager.INPUT_TYPE.KEYBOARD;
+		int pressedInputIndex = 0;
 		
 		//Check that a valid number of players was selected
 		if (players < 1 || players > 2)
@@ -444,7 +444,7 @@ public class MenuActions : MonoBehaviour
 		//Get input button pressed
 		if (valid)
 		{
-			valid = InputDeviceManager.instance.GetButtonDown(out firstPlayerName, out type2, out num2);
+			valid = InputDeviceManager.instance.GetButtonDown(out buttonId, out pressedInputType, out pressedInputIndex);
 		}
 		
 		//Set up player inputs
@@ -454,7 +454,7 @@ public class MenuActions : MonoBehaviour
 			if (players == 1)
 			{
 				InputDeviceManager.instance.ClearPlayerInputs(0);
-				InputDeviceManager.instance.AddPlayerInput(0, type2, num2);
+				InputDeviceManager.instance.AddPlayerInput(0, pressedInputType, pressedInputIndex);
 			}
 			
 			//Two players
@@ -463,23 +463,23 @@ public class MenuActions : MonoBehaviour
 				//Get player 1 type
 				if (valid)
 				{
-					valid = InputDeviceManager.instance.GetPlayerInput(0, 0, out type1, out num1);
+					valid = InputDeviceManager.instance.GetPlayerInput(0, 0, out player1InputType, out player1InputIndex);
 				}
 				
 				if (valid)
 				{
 					//Different input types, set player 2
-					if (type1 != type2 || num1 != num2)
+					if (player1InputType != pressedInputType || player1InputIndex != pressedInputIndex)
 					{
 						InputDeviceManager.instance.ClearPlayerInputs(1);
-						InputDeviceManager.instance.AddPlayerInput(1, type2, num2);
+						InputDeviceManager.instance.AddPlayerInput(1, pressedInputType, pressedInputIndex);
 					}
 					
 					//Same input type
 					else
 					{
 						//Keyboard, give 2nd player use of gamepad
-						if (type1 == InputDeviceManager.INPUT_TYPE.KEYBOARD)
+						if (player1InputType == InputDeviceManager.INPUT_TYPE.KEYBOARD)
 						{
 							InputDeviceManager.instance.ClearPlayerInputs(1);
 							InputDeviceManager.instance.AddPlayerInput(1, InputDeviceManager.INPUT_TYPE.GAMEPAD, 0);

@@ -1040,12 +1040,12 @@ public class Pushable : MonoBehaviour
 		this.sweepScaleFactor = Vector3.one;
 		// Scaled full extent per axis; each must still be at least 0.01 after losing sizeReduction
 		// on both faces.
-		float boxXSizeHalf = this.transform.localScale.x * this.boxCollider.size.x;
-		float boxYSizeHalf = this.transform.localScale.y * this.boxCollider.size.y;
-		float boxZSizeHalf = this.transform.localScale.z * this.boxCollider.size.z;
-		float boxXnew = boxXSizeHalf - sizeReduction*2.0f;
-		float boxYnew = boxYSizeHalf - sizeReduction*2.0f;
-		float boxZnew = boxZSizeHalf - sizeReduction*2.0f;
+		float boxXSize = this.transform.localScale.x * this.boxCollider.size.x;
+		float boxYSize = this.transform.localScale.y * this.boxCollider.size.y;
+		float boxZSize = this.transform.localScale.z * this.boxCollider.size.z;
+		float boxXnew = boxXSize - sizeReduction*2.0f;
+		float boxYnew = boxYSize - sizeReduction*2.0f;
+		float boxZnew = boxZSize - sizeReduction*2.0f;
 		if (boxXnew < 0.01f || boxYnew < 0.01f || boxZnew < 0.01f)
 		{
 			this.sweepScaleFactor = Vector3.zero;
@@ -1053,9 +1053,9 @@ public class Pushable : MonoBehaviour
 		}
 		// Example: scale 1, size 1 and reduction 0.02 give 0.96; with the ground reduction 0.2 it
 		// is 0.6.
-		this.sweepScaleFactor.x = boxXnew/boxXSizeHalf;
-		this.sweepScaleFactor.y = boxYnew/boxYSizeHalf;
-		this.sweepScaleFactor.z = boxZnew/boxZSizeHalf;
+		this.sweepScaleFactor.x = boxXnew/boxXSize;
+		this.sweepScaleFactor.y = boxYnew/boxYSize;
+		this.sweepScaleFactor.z = boxZnew/boxZSize;
 		return true;
 	}
 	
@@ -1084,16 +1084,16 @@ public class Pushable : MonoBehaviour
 		float currentHeight = this.transform.localScale.y * this.capsuleCollider.height;
 		float newHeight = currentHeight - sizeReduction*2.0f;
 		float maxScale = Mathf.Max(this.transform.localScale.x, this.transform.localScale.z);
-		float currentDiameter = maxScale * this.capsuleCollider.radius;
-		float newDiameter = currentDiameter - sizeReduction;
-		if (newHeight < 0.01f || newDiameter < 0.01f)
+		float currentRadius = maxScale * this.capsuleCollider.radius;
+		float newRadius = currentRadius - sizeReduction;
+		if (newHeight < 0.01f || newRadius < 0.01f)
 		{
 			this.sweepScaleFactor = Vector3.zero;
 			return false;
 		}
 		// Example: height 2, radius 0.5 and reduction 0.2 give a height factor of 1.6 / 2 = 0.8
 		// and a radius factor of 0.3 / 0.5 = 0.6.
-		this.sweepScaleFactor.x = newDiameter / currentDiameter;
+		this.sweepScaleFactor.x = newRadius / currentRadius;
 		this.sweepScaleFactor.y = newHeight / currentHeight;
 		this.sweepScaleFactor.z = this.sweepScaleFactor.x;
 		return true;

@@ -1868,10 +1868,10 @@ public class UniversalController3D : MonoBehaviour
 
         if (allowTripleJump)
         {
-            float dotJumpingCurrent = Mathf.Abs(Mathf.Acos(Vector3.Dot(pushable.lastInternalVelocity.normalized, lastJumpDirection))) * Mathf.Rad2Deg;
+            float angleToLastJump = Mathf.Abs(Mathf.Acos(Vector3.Dot(pushable.lastInternalVelocity.normalized, lastJumpDirection))) * Mathf.Rad2Deg;
             if (movementState == MOVEMENTSTATE.WALKING && !isCrouching && pushable.lastInternalVelocity.magnitude > jumpsInRowMinSpeed)
             {
-                if (elapsedMovementStateTime < jumpsInRowTime && dotJumpingCurrent < jumpsInRowMaxAngleChange)
+                if (elapsedMovementStateTime < jumpsInRowTime && angleToLastJump < jumpsInRowMaxAngleChange)
                 {
                     jumpsInRow++;
                 }
