@@ -674,8 +674,8 @@ public class MenuActions : MonoBehaviour
 		AudioManager.instance.PlaySound("MenuSelect2D");
 		
 		//Set volumes
-		menuManager.SetSliderValue((int)MENUSCREEN.AUDIO, "Slider_MusicVolume", (float)audioManager.musicVolume * 10.0f);
-		menuManager.SetSliderValue((int)MENUSCREEN.AUDIO, "Slider_SoundVolume", (float)audioManager.soundVolume * 10.0f);
+		menuManager.SetSliderValue((int)MENUSCREEN.AUDIO, "Slider_MusicVolume", audioManager.musicVolume * 10.0f);
+		menuManager.SetSliderValue((int)MENUSCREEN.AUDIO, "Slider_SoundVolume", audioManager.soundVolume * 10.0f);
 		
 		//Open
 		menuManager.Open((int)MENUSCREEN.AUDIO, string.Empty, string.Empty, 0, true);
@@ -688,7 +688,7 @@ public class MenuActions : MonoBehaviour
 		AudioManager.instance.PlaySound("MenuSelect2D");
 		
 		//Set quality slider
-		menuManager.SetSliderValue((int)MENUSCREEN.GRAPHICS, "Slider_Quality", (int)QualitySettings.GetQualityLevel());
+		menuManager.SetSliderValue((int)MENUSCREEN.GRAPHICS, "Slider_Quality", QualitySettings.GetQualityLevel());
 		
 		//Open
 		menuManager.Open((int)MENUSCREEN.GRAPHICS, string.Empty, string.Empty, 0, true);

@@ -85,8 +85,8 @@ public class MenuManager : MonoBehaviour
             aaSubScreens.Add(new ArrayList());
             aaSubScreenAnimators.Add(new ArrayList());
 
-            aCanvas.Add(((GameObject)o).GetComponent<Canvas>());
-            aAnimators.Add(((GameObject)o).GetComponent<Animator>());
+            aCanvas.Add(o.GetComponent<Canvas>());
+            aAnimators.Add(o.GetComponent<Animator>());
 
             ((Canvas)aCanvas[i]).enabled = false;
             ((Animator)aAnimators[i]).SetBool("isOpen", false);
@@ -129,7 +129,7 @@ public class MenuManager : MonoBehaviour
         numButtons = aButtons.Length;
         if (numButtons > 0)
         {
-            EventSystem.current.SetSelectedGameObject(((Button)aButtons[selectedButton]).gameObject);
+            EventSystem.current.SetSelectedGameObject(aButtons[selectedButton].gameObject);
         }
 
         // Version
@@ -200,7 +200,7 @@ public class MenuManager : MonoBehaviour
             {
                 if (selectedButton < numButtons && (aButtons[selectedButton].gameObject.name == "Button_Slider"))
                 {
-                    Slider s = ((Button)aButtons[selectedButton]).transform.parent.GetComponentInChildren<Slider>();
+                    Slider s = aButtons[selectedButton].transform.parent.GetComponentInChildren<Slider>();
                     if (s && s.value < s.maxValue)
                     {
                         s.value++;
@@ -208,7 +208,7 @@ public class MenuManager : MonoBehaviour
                 }
                 else if (selectedButton < numButtons && (aButtons[selectedButton].gameObject.name == "Button_Selector"))
                 {
-                    UISelector s = ((Button)aButtons[selectedButton]).transform.parent.GetComponentInChildren<UISelector>();
+                    UISelector s = aButtons[selectedButton].transform.parent.GetComponentInChildren<UISelector>();
                     if (s)
                     {
                         s.SelectRight();
@@ -223,7 +223,7 @@ public class MenuManager : MonoBehaviour
             {
                 if (selectedButton < numButtons && (aButtons[selectedButton].gameObject.name == "Button_Slider"))
                 {
-                    Slider s = ((Button)aButtons[selectedButton]).transform.parent.GetComponentInChildren<Slider>();
+                    Slider s = aButtons[selectedButton].transform.parent.GetComponentInChildren<Slider>();
                     if (s && s.value > s.minValue)
                     {
                         s.value--;
@@ -231,7 +231,7 @@ public class MenuManager : MonoBehaviour
                 }
                 else if (selectedButton < numButtons && (aButtons[selectedButton].gameObject.name == "Button_Selector"))
                 {
-                    UISelector s = ((Button)aButtons[selectedButton]).transform.parent.GetComponentInChildren<UISelector>();
+                    UISelector s = aButtons[selectedButton].transform.parent.GetComponentInChildren<UISelector>();
                     if (s)
                     {
                         s.SelectLeft();
@@ -276,7 +276,7 @@ public class MenuManager : MonoBehaviour
                 EventSystem.current.SetSelectedGameObject(null);
                 if (!useTouchInput)
                 {
-                    EventSystem.current.SetSelectedGameObject(((Button)aButtons[selectedButton]).gameObject);
+                    EventSystem.current.SetSelectedGameObject(aButtons[selectedButton].gameObject);
                 }
             }
         }
@@ -425,7 +425,7 @@ public class MenuManager : MonoBehaviour
             Transform panelMenu = panelInside.transform.Find("Panel_Menu");
             Transform panelLabel = panelMenu.GetChild(rowIndex);
             Transform child = panelLabel.Find(labelName);
-            txt = (Text)child.GetComponentInChildren<Text>();
+            txt = child.GetComponentInChildren<Text>();
         }
         else
         {
@@ -520,10 +520,10 @@ public class MenuManager : MonoBehaviour
         {
             if (buttons[i].name == buttonName)
             {
-                ((Button)buttons[i]).GetComponentInChildren<Text>().text = text;
+                buttons[i].GetComponentInChildren<Text>().text = text;
                 if (fontSize > 0)
                 {
-                    ((Button)buttons[i]).GetComponentInChildren<Text>().fontSize = fontSize;
+                    buttons[i].GetComponentInChildren<Text>().fontSize = fontSize;
                 }
                 return true;
             }
@@ -545,10 +545,10 @@ public class MenuManager : MonoBehaviour
             return false;
         }
 
-        ((Button)buttons[buttonIndex]).GetComponentInChildren<Text>().text = text;
+        buttons[buttonIndex].GetComponentInChildren<Text>().text = text;
         if (fontSize > 0)
         {
-            ((Button)buttons[buttonIndex]).GetComponentInChildren<Text>().fontSize = fontSize;
+            buttons[buttonIndex].GetComponentInChildren<Text>().fontSize = fontSize;
         }
 
         return true;
@@ -569,10 +569,10 @@ public class MenuManager : MonoBehaviour
 
         for (int i = 0; i < buttons.Length; i++)
         {
-            ((Button)buttons[i]).GetComponentInChildren<Text>().text = texts[i];
+            buttons[i].GetComponentInChildren<Text>().text = texts[i];
             if (fontSize > 0)
             {
-                ((Button)buttons[i]).GetComponentInChildren<Text>().fontSize = fontSize;
+                buttons[i].GetComponentInChildren<Text>().fontSize = fontSize;
             }
         }
 
@@ -689,7 +689,7 @@ public class MenuManager : MonoBehaviour
 
         if (numButtons > 0)
         {
-            EventSystem.current.SetSelectedGameObject(((Button)aButtons[selectedButton]).gameObject);
+            EventSystem.current.SetSelectedGameObject(aButtons[selectedButton].gameObject);
         }
 
         currentScreen = screenIndex;
