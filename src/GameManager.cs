@@ -707,11 +707,11 @@ public class GameManager : MonoBehaviour
 		
 		if( forceLoadMenuScene || menuSceneActive )
 		{
-			FadeToScene( "Menu", !menuSceneActive, true, 0, GAMESTATUS.MENU_MAIN );
+			FadeToScene( "Menu", !menuSceneActive, true, (int)MenuActions.MENUSCREEN.START, GAMESTATUS.MENU_MAIN );
 		}
 		else
 		{
-			MenuManager.instance.Open( 0, string.Empty );
+			MenuManager.instance.Open( (int)MenuActions.MENUSCREEN.START, string.Empty );
 			PauseGame( false, 0 );
 			
 			gameStatus = GAMESTATUS.MENU_MAIN;
@@ -782,7 +782,7 @@ public class GameManager : MonoBehaviour
 			aCurrentLevelCrystalsBest[i] = aLevelInfo[worldIndex-1,levelIndex-1].aCrystals[i];
 		}
 		
-		FadeToScene( currentLevelScene, true, true, -1, GAMESTATUS.GAME_LEVEL );
+		FadeToScene( currentLevelScene, true, true, (int)MenuActions.MENUSCREEN.NONE, GAMESTATUS.GAME_LEVEL );
 		
 		currentContinue = 0;
 		currentWorldIndex = worldIndex;
@@ -793,15 +793,15 @@ public class GameManager : MonoBehaviour
 	
 	public void RestartLevelOrWorld()
 	{
-		string currentLevelName = SceneManager.GetActiveScene().name;
+		string activeSceneName = SceneManager.GetActiveScene().name;
 	 
 		if( gameStatus == GAMESTATUS.GAME_WORLD )
 		{
-			FadeToScene( currentLevelName, true, true, -1, GAMESTATUS.GAME_WORLD );
+			FadeToScene( activeSceneName, true, true, (int)MenuActions.MENUSCREEN.NONE, GAMESTATUS.GAME_WORLD );
 		}
 		else
 		{
-			FadeToScene( currentLevelName, true, true, -1, GAMESTATUS.GAME_LEVEL );
+			FadeToScene( activeSceneName, true, true, (int)MenuActions.MENUSCREEN.NONE, GAMESTATUS.GAME_LEVEL );
 		}
 		
 		timeRemainingIgnoreInput = ignoreInputTime;
@@ -840,7 +840,7 @@ public class GameManager : MonoBehaviour
 		UnlockLevels();
 		UpdateMenuOverview();
 		
-		FadeToScene( currentWorldScene, true, true, -1, GAMESTATUS.GAME_WORLD );
+		FadeToScene( currentWorldScene, true, true, (int)MenuActions.MENUSCREEN.NONE, GAMESTATUS.GAME_WORLD );
 		
 		timeRemainingIgnoreInput = ignoreInputTime;
 		

@@ -699,7 +699,7 @@ public class MenuManager : MonoBehaviour
     {
         CloseAllScreens();
 
-        Invoke("HideCompleteMenu", 0.5f);
+        Invoke("HideCompleteMenu", closeMenuTime);
     }
 
     public void HideCompleteMenu()
