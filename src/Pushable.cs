@@ -39,8 +39,8 @@ public class Pushable : MonoBehaviour
 	}
 
 	/// <summary>
-	/// FIRST asks Rigidbody.SweepTest for the nearest hit; ALL asks SweepTestAll and takes the
-	/// first element it returns.
+	/// FIRST asks Rigidbody.SweepTest for the nearest hit; ALL asks SweepTestAll and keeps the
+	/// nearest of its hits.
 	/// </summary>
 	public enum SWEEP_METHOD
 	{
@@ -153,7 +153,7 @@ public class Pushable : MonoBehaviour
 	public bool alwaysApplyMaxSlope = false;
 	/// <summary>
 	/// Turned into maxSlopeCorrection only by prUpdateMaxSlopeCorrection, which only Awake calls,
-	/// so changing this at runtime has no effect in the shown code.
+	/// so changing this at runtime has no effect.
 	/// </summary>
 	public float maxAllowedSlopeAngle = 60.0f;
 	/// <summary>

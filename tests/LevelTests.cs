@@ -61,7 +61,7 @@ public class LevelTests
 	}
 	#endregion
 
-	#region job 5: world scene
+	#region world scene
 	[Fact]
 	public void WorldStartsThePlayerShowsTheFreshUnlockAndTheTouchedSelectorLoadsTheLevel()
 	{
@@ -177,7 +177,7 @@ public class LevelTests
 	}
 	#endregion
 
-	#region job 6: level play
+	#region level play
 	[Fact]
 	public void CoinAndFinishScoreKeepTheResultAndReturnToTheWorld()
 	{
@@ -399,7 +399,7 @@ public class LevelTests
 	}
 	#endregion
 
-	#region job 7: HUD
+	#region HUD
 	[Fact]
 	public void HudShowsWorldTotalsOrLevelLivesScoreTimeAndCoins()
 	{
