@@ -1251,11 +1251,11 @@ public class GameManager : MonoBehaviour
 					string dash = "-";
 					
 					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Score",
-						dash.ToString().PadLeft(7) );
+						dash.PadLeft(7) );
 					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Coins",
-						dash.ToString().PadLeft(3) );
+						dash.PadLeft(3) );
 					MenuManager.instance.SetLabelText( (int)MenuActions.MENUSCREEN.STATS, i, j, "Text_Time",
-						dash.ToString().PadLeft(3) );
+						dash.PadLeft(3) );
 					
 					Color col;
 					

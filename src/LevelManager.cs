@@ -702,7 +702,7 @@ public class LevelManager : MonoBehaviour
 
 		GameObject stellarDust = Instantiate(prefabStellarDust, item.transform.position, item.transform.rotation) as GameObject;
 		Destroy (stellarDust, stellarDust.GetComponent<ParticleSystem>().main.duration);
-		item.gameObject.GetComponent<SphereCollider>().enabled = false;
+		item.GetComponent<SphereCollider>().enabled = false;
 		if (AudioManager.instance)
 		{
 			AudioManager.instance.PlaySound (item.GetComponent<AudioSource>());
@@ -711,7 +711,7 @@ public class LevelManager : MonoBehaviour
 		{
 			item.GetComponent<AudioSource>().Play();
 		}
-		Destroy (item.gameObject, item.GetComponent<AudioSource>().clip.length);
+		Destroy (item, item.GetComponent<AudioSource>().clip.length);
 		item.GetComponent<Renderer>().enabled = false;
 
 		if (gameManager == null)
@@ -735,7 +735,7 @@ public class LevelManager : MonoBehaviour
 
 		GameObject stellarDust = Instantiate(prefabStellarDust, item.transform.position, item.transform.rotation) as GameObject;
 		Destroy (stellarDust, stellarDust.GetComponent<ParticleSystem>().main.duration);
-		item.gameObject.GetComponent<SphereCollider>().enabled = false;
+		item.GetComponent<SphereCollider>().enabled = false;
 		if (AudioManager.instance)
 		{
 			AudioManager.instance.PlaySound (item.GetComponent<AudioSource>());
@@ -744,7 +744,7 @@ public class LevelManager : MonoBehaviour
 		{
 			item.GetComponent<AudioSource>().Play();
 		}
-		Destroy (item.gameObject, item.GetComponent<AudioSource>().clip.length);
+		Destroy (item, item.GetComponent<AudioSource>().clip.length);
 		item.GetComponent<Renderer>().enabled = false;
 
 		if (gameManager == null)
@@ -768,7 +768,7 @@ public class LevelManager : MonoBehaviour
 
 		GameObject stellarDust = Instantiate(prefabStellarDust, item.transform.position, item.transform.rotation) as GameObject;
 		Destroy (stellarDust, stellarDust.GetComponent<ParticleSystem>().main.duration);
-		item.gameObject.GetComponent<SphereCollider>().enabled = false;
+		item.GetComponent<SphereCollider>().enabled = false;
 		if (AudioManager.instance)
 		{
 			AudioManager.instance.PlaySound (item.GetComponent<AudioSource>());
@@ -777,7 +777,7 @@ public class LevelManager : MonoBehaviour
 		{
 			item.GetComponent<AudioSource>().Play();
 		}
-		Destroy (item.gameObject, item.GetComponent<AudioSource>().clip.length);
+		Destroy (item, item.GetComponent<AudioSource>().clip.length);
 		item.GetComponent<Renderer>().enabled = false;
 
 		if (timeLimit > 0) 

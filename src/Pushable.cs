@@ -798,7 +798,7 @@ public class Pushable : MonoBehaviour
 		if (this.hitColliderGround)
 		{
 			this.hitIdGround = this.hitColliderGround.GetInstanceID();
-			this.hitPointLocalGround = this.hitColliderGround.gameObject.transform.transform.InverseTransformPoint(this.hitPointGround);
+			this.hitPointLocalGround = this.hitColliderGround.gameObject.transform.InverseTransformPoint(this.hitPointGround);
 			// The object counts as grounded only within maxHitDistance, even when ground was found
 			// further below.
 			this.isHitGround = (this.hitDistanceGround < this.maxHitDistance);

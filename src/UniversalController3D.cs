@@ -1048,7 +1048,7 @@ public class UniversalController3D : MonoBehaviour
         }
 
 
-        if (isInDoorZone && Vector3.Dot(inputDirectionOriginalNormalized, doorEntranceTransform.transform.forward) > 0.5f)
+        if (isInDoorZone && Vector3.Dot(inputDirectionOriginalNormalized, doorEntranceTransform.forward) > 0.5f)
         {
             movementState = MOVEMENTSTATE.ENTERING;
         }
@@ -1222,7 +1222,7 @@ public class UniversalController3D : MonoBehaviour
             wallHitNormalInMovementPlane = pushable.internalHitNormal - Vector3.Dot(pushable.internalHitNormal, pushable.upDirection) * pushable.upDirection;
         }
 
-        if (isInDoorZone && Vector3.Dot(inputDirectionOriginalNormalized, doorEntranceTransform.transform.forward) > 0.5f)
+        if (isInDoorZone && Vector3.Dot(inputDirectionOriginalNormalized, doorEntranceTransform.forward) > 0.5f)
         {
             movementState = MOVEMENTSTATE.ENTERING;
         }
@@ -1737,7 +1737,7 @@ public class UniversalController3D : MonoBehaviour
             animationState = ANIMATIONSTATE.SWIMMING; // falling
         }
 
-        if (isInDoorZone && Vector3.Dot(inputDirectionOriginalNormalized, doorEntranceTransform.transform.forward) > 0.5f)
+        if (isInDoorZone && Vector3.Dot(inputDirectionOriginalNormalized, doorEntranceTransform.forward) > 0.5f)
         {
             movementState = MOVEMENTSTATE.ENTERING;
         }
