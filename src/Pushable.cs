@@ -1209,7 +1209,7 @@ public class Pushable : MonoBehaviour
 		}
 
 		// handle slope correction and stepping onto higher/lower ground
-		if (performMove && isHitGround && upComponent > -1.0f && upComponent < this.maxSlopeCorrection && performMove && Mathf.Abs(upComponent) < 0.25f)
+		if (performMove && isHitGround && upComponent > -1.0f && upComponent < this.maxSlopeCorrection && Mathf.Abs(upComponent) < 0.25f)
 		{
 			// Lifts the object before a nearly level move on the ground so the sweep passes over
 			// small steps and rises. Example: step 0.1 with reduction 0.02 gives 0.08, while 1.732

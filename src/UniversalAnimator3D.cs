@@ -117,8 +117,8 @@ public class UniversalAnimator3D : MonoBehaviour {
 			
 			characterAnimation[clipNameSwimming].speed = clipSpeedSwimming;
 			
-			characterAnimation.CrossFade("Idle");
-			currentClip = "Idle";
+			characterAnimation.CrossFade(clipNameIdle);
+			currentClip = clipNameIdle;
 		}
 			
 	}
