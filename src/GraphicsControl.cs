@@ -28,8 +28,6 @@ public class GraphicsControl : MonoBehaviour {
     #region private methods
     #region Start
     void Start() {
-        Resolution[] availableResolutions = Screen.resolutions;
-
         if( bHighResolution ) {
             Screen.SetResolution( highResolutionWidth, highResolutionHeight, false );
         } else {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: math value types (Vector3, Vector4, Quaternion, Mathf, Color, Matrix4x4, Rect, Bounds, Resolution).
+// Stand-in for the Unity engine: math value types (Vector3, Vector4, Quaternion, Mathf, Color, Matrix4x4, Rect, Bounds).
 using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;
@@ -257,10 +257,5 @@ namespace UnityEngine
 		public Vector3 center, size;
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
-	}
-
-	public struct Resolution
-	{
-		public int width, height;
 	}
 }

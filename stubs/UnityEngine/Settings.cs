@@ -89,10 +89,6 @@ namespace UnityEngine
 		public static int width { get; private set; }
 		public static int height { get; private set; }
 		public static bool fullScreen;
-		public static Resolution[] resolutions
-		{
-			get { return new Resolution[] { new Resolution { width = 800, height = 450 }, new Resolution { width = 1024, height = 576 }, new Resolution { width = 1280, height = 720 } }; }
-		}
 
 		static Screen() { HostReset(); }
 
